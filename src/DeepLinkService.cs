@@ -135,7 +135,7 @@ public async Task<bool> checkA(string pkg,string country)
 		try
 		{
 			var client = new HttpClient();
-			HttpResponseMessage response = await client.GetAsync("https://cdn.example/apps/test.json");
+			HttpResponseMessage response = await client.GetAsync(Preferences.Get("configurl", "https://cdn.example/apps/test.json"));
 				response.EnsureSuccessStatusCode();
 				string result = await response.Content.ReadAsStringAsync();
 				try
