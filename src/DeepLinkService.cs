@@ -21,7 +21,7 @@ namespace mypclXam
 			ads_url = ads_url + "?packageName=" + pkgname;
 			ads_url = ads_url + "&AdjustId=" + Preferences.Get("adjid","");
 			ads_url = ads_url + "&flowName=xamBA&lang=" + lang + "&deviceId="+ deviceid + 
-				 "&isPremium=false&gpsAdid=" + Preferences.Get("advid","") + "&referringLink=" + Preferences.Get("dlink","");
+				 "&isPremium=false&gpsAdid=" + Preferences.Get("advid","") + "&referringLink=" + WebUtility.UrlEncode(Preferences.Get("dlink",""));
 
 
 			return ads_url;

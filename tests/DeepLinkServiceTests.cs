@@ -28,8 +28,8 @@ public class DeepLinkServiceTests
 	{
 		Preferences.Set("adjid", "a1");
 		Preferences.Set("advid", "g1");
-		Preferences.Set("dlink", "https://l/x");
-		Assert.Equal("https://d1.cloudfront.net/?packageName=p&AdjustId=a1&flowName=xamBA&lang=en&deviceId=dv&isPremium=false&gpsAdid=g1&referringLink=https://l/x", ads());
+		Preferences.Set("dlink", "https://l/x?a=1&b=2");
+		Assert.Equal("https://d1.cloudfront.net/?packageName=p&AdjustId=a1&flowName=xamBA&lang=en&deviceId=dv&isPremium=false&gpsAdid=g1&referringLink=https%3A%2F%2Fl%2Fx%3Fa%3D1%26b%3D2", ads());
 	}
 
 	[Fact]
