@@ -134,8 +134,8 @@ public async Task<bool> checkA(string pkg,string country)
 		// settings.
 		try
 		{
-			var client = new HttpClient();
-			HttpResponseMessage response = await client.GetAsync(Preferences.Get("configurl", "https://cdn.example/apps/test.json"));
+			using var client = new HttpClient();
+			using HttpResponseMessage response = await client.GetAsync(Preferences.Get("configurl", "https://cdn.example/apps/test.json"));
 				response.EnsureSuccessStatusCode();
 				string result = await response.Content.ReadAsStringAsync();
 				try
