@@ -90,7 +90,7 @@ namespace mypclXam
 		/// </summary>
 		public int checkurl(string url,string scheme)
 		{
-			int k = 0;
+			int result = 0;
 				if (url.StartsWith("http"))
 				{
 					return 0;
@@ -98,20 +98,20 @@ namespace mypclXam
 
 			if (url.StartsWith(scheme))
 			{
-                 string[] n=url.Split('?');
-					// With no '?', n[1] throws and the catch turns ads on instead.
+                 string[] parts=url.Split('?');
+					// With no '?', parts[1] throws and the catch turns ads on instead.
 					try
 					{
-						Preferences.Set("schemeurl",WebUtility.UrlDecode(n[1]));
+						Preferences.Set("schemeurl",WebUtility.UrlDecode(parts[1]));
 				        Preferences.Set("fromscheme", false);
 					    Preferences.Set("showads", false);
 
-						k = 1;
+						result = 1;
 					}
 					catch
 					{
 				Preferences.Set("showads", true);
-						k = 2;
+						result = 2;
 					}
 				
 			}
@@ -122,7 +122,7 @@ namespace mypclXam
 				Preferences.Set("showads", false);
 				return 2;
 			}
-			return k;
+			return result;
 		}
 
 public async Task<bool> checkA(string pkg,string country)
